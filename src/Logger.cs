@@ -68,9 +68,7 @@ namespace Elmevik.Automation.Test.Tool
         {
             if (IsLogOn)
             {
-                // hh is the 12-hour clock and no AM/PM marker is written, so 13:05 and 01:05 look
-                // alike.
-                devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+                devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
                 devBuilder.Append(" : ");
                 devBuilder.Append(message);
                 FlashLog();
@@ -83,7 +81,7 @@ namespace Elmevik.Automation.Test.Tool
         {
             if (IsLogOn)
             {
-                devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+                devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
                 devBuilder.Append(" : ");
                 devBuilder.Append(string.Format(format, args));
                 FlashLog();
@@ -93,7 +91,7 @@ namespace Elmevik.Automation.Test.Tool
 
         public void LogError(string message)
         {
-            devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+            devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
             devBuilder.Append(" : ");
             devBuilder.Append(message);
             FlashLog();
@@ -102,7 +100,7 @@ namespace Elmevik.Automation.Test.Tool
 
         public void LogError(string format, params object[] args)
         {
-            devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+            devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
             devBuilder.Append(" : ");
             devBuilder.Append(string.Format(format, args));
             FlashLog();

@@ -214,6 +214,8 @@ namespace Elmevik.Automation.Test.Tool
                 {
                     if(originalArgs.Length == 3)
                     {
+                        int nCurrentJobId = WinAPIWrapper.ATTUSBGetCurrentJobID("Weltetro Photo Printer");
+                        Console.WriteLine("get current job status:{0}", WinAPIWrapper.ATTUSBGetJobStatus("Weltetro Photo Printer", nCurrentJobId));
                     }
                     else
                     {

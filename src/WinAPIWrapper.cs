@@ -147,9 +147,8 @@ namespace Elmevik.Automation.Test.Tool
                 //Driver's path
                 string[] driverPathArray = retData.Split(new string[] { @"\\?" }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Separates the two groups. This newline is added even when no print paths were
-                // found, which leaves a leading blank line.
-                if (driverPathArray.Length != 0)
+                // Separates the two groups, only when print paths came before them.
+                if (driverPathArray.Length != 0 && multiInterfacePath.Length != 0)
                 {
                     multiInterfacePath.Append(Environment.NewLine);
                 }
