@@ -531,6 +531,7 @@ namespace Elmevik.Automation.Test.Tool
             process.Start();
             result = process.StandardOutput.ReadToEnd();
             process.WaitForExit(nTimeout);
+            process.Dispose();
 
             for (int i = 0; i < 3; i++)
             {

@@ -98,6 +98,12 @@ namespace Elmevik.Automation.Test.Tool
 
                 }
 
+                // A culture without a localization file falls back to Loc_en-us.xml.
+                if (xmlProvider.Document == null)
+                {
+                    xmlProvider.Source = new Uri("pack://application:,,,/View/Resources/Localizations/Loc_en-us.xml");
+                }
+
                 // Override the reference document
                 translationXMLDoc = xmlProvider.Document;
             }

@@ -195,8 +195,8 @@ namespace Elmevik.Automation.Test.Tool
         internal static string BulkSendStringAndGet(string interfacePath, string data)
         {
             // not use bulkSendString ,avoid pass the data with NULL, pass "A" instead
-            WinAPINative.BulkSendStringA(interfacePath, data, data.Length, 100);
-            return BulkGetString(interfacePath);
+            int retVal = WinAPINative.BulkSendStringA(interfacePath, data, data.Length, 100);
+            return retVal == 0 ? BulkGetString(interfacePath) : string.Format("Fail to send string data. Error: {0}", retVal);
         }
 
         internal static string BulkSendString2AndGet(string interfacePath, string data1, string data2)
@@ -238,8 +238,8 @@ namespace Elmevik.Automation.Test.Tool
 
         internal static string BulkSendString3AndGet(string interfacePath, IntPtr stringData, int stringDataSize, IntPtr intData, IntPtr byteData, int byteDataSize)
         {
-            WinAPINative.BulkSendString3(interfacePath, stringData, stringDataSize, intData, byteData, byteDataSize);
-            return BulkGetString(interfacePath);
+            int retVal = WinAPINative.BulkSendString3(interfacePath, stringData, stringDataSize, intData, byteData, byteDataSize);
+            return retVal == 0 ? BulkGetString(interfacePath) : string.Format("Fail to send string data. Error: {0}", retVal);
         }
 
 
