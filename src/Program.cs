@@ -172,8 +172,7 @@ namespace Elmevik.Automation.Test.Tool
                 // Only query status is handled; any other query prints nothing.
                 if(commandLower.StartsWith("query status"))
                 {
-                    string ret_printer = string.Empty;
-                    ret_printer = UsbBulkOperator.Instance.ATTCheckPrintStatus();
+                    string ret_printer = UsbBulkOperator.Instance.ATTCheckPrintStatus();
                     for (int i = 0; i < 3; i++)
                     {
                         if (ret_printer.EndsWith("\r\n"))
@@ -572,10 +571,9 @@ namespace Elmevik.Automation.Test.Tool
         /// </summary>
         public string ParseStatusErrorCode(int error)
         {
-            string retStr = string.Empty;
             int originalError = Math.Abs(error);
             string codeKey = "E" + originalError;
-            retStr = GetErrorCodeStringFromKey(codeKey);
+            string retStr = GetErrorCodeStringFromKey(codeKey);
 
             if (string.IsNullOrEmpty(retStr))
             {
@@ -591,8 +589,7 @@ namespace Elmevik.Automation.Test.Tool
         /// </summary>
         public string ParseStatusStringCode(string code)
         {
-            string retStr = string.Empty;
-            retStr = GetErrorCodeStringFromKey(code);
+            string retStr = GetErrorCodeStringFromKey(code);
 
             if (string.IsNullOrEmpty(retStr))
             {

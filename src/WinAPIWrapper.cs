@@ -305,8 +305,7 @@ namespace Elmevik.Automation.Test.Tool
             // ReadAllText throws if the native call did not create the file.
             string tempFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\temp_attFW.log";
             WinAPINative.BulkGetStringWithFile(interfacePath, tempFile);
-            string returnData;
-            returnData = File.ReadAllText(tempFile);
+            string returnData = File.ReadAllText(tempFile);
             // Truncated after reading so the file does not keep the last reply.
             File.WriteAllText(tempFile, string.Empty);
 
