@@ -118,7 +118,7 @@ namespace Elmevik.Automation.Test.Tool
             XmlDataProvider res = null;
             try
             {
-                if ((Application.Current) != null)
+                if (Application.Current != null)
                     res = (XmlDataProvider)Application.Current.TryFindResource(resourceKey);
             }
             catch
@@ -137,7 +137,7 @@ namespace Elmevik.Automation.Test.Tool
             // document.
             try
             {
-                if ((Application.Current) != null)
+                if (Application.Current != null)
                     Application.Current.Resources.Add(resourceKey, provider);
             }
             catch
