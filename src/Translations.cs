@@ -46,7 +46,7 @@ namespace Elmevik.Automation.Test.Tool
         /// <returns></returns>
         public string GetStringFromKey(string keyName)
         {
-            string outputAppName = string.Empty;
+            string outputString = string.Empty;
             // The root element is cached per instance on the first lookup.
             if (translationNode == null)
             {
@@ -57,9 +57,9 @@ namespace Elmevik.Automation.Test.Tool
             XmlNode outputNode = translationNode.SelectSingleNode(keyName);
             if (outputNode != null)
             {
-                outputAppName = outputNode.InnerText;
+                outputString = outputNode.InnerText;
             }
-            return outputAppName;
+            return outputString;
         }
 
         private Translations()
