@@ -71,7 +71,7 @@ namespace Elmevik.Automation.Test.Tool
                 devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
                 devBuilder.Append(" : ");
                 devBuilder.Append(message);
-                FlashLog();
+                FlushLog();
                 // devBuilder is cleared after each line so it never holds more than one entry.
                 devBuilder.Remove(0, devBuilder.Length);
             }
@@ -84,7 +84,7 @@ namespace Elmevik.Automation.Test.Tool
                 devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
                 devBuilder.Append(" : ");
                 devBuilder.Append(string.Format(format, args));
-                FlashLog();
+                FlushLog();
                 devBuilder.Remove(0, devBuilder.Length);
             }
         }
@@ -94,7 +94,7 @@ namespace Elmevik.Automation.Test.Tool
             devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
             devBuilder.Append(" : ");
             devBuilder.Append(message);
-            FlashLog();
+            FlushLog();
             devBuilder.Remove(0, devBuilder.Length);
         }
 
@@ -103,11 +103,11 @@ namespace Elmevik.Automation.Test.Tool
             devBuilder.Append(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
             devBuilder.Append(" : ");
             devBuilder.Append(string.Format(format, args));
-            FlashLog();
+            FlushLog();
             devBuilder.Remove(0, devBuilder.Length);
         }
 
-        public void FlashLog()
+        public void FlushLog()
         {
             if (outerBuilder != null)
             {
